@@ -10,6 +10,30 @@ using CustomAvatarAnimation;
 namespace TalbeNor
 {
     /// <summary>
+    /// Clip indexes in Avatar's animation list, in the order Avatar.Init adds them.
+    /// </summary>
+    public enum EAnimationType
+    {
+        Idle1,
+        Idle2,
+        Idle3,
+        Idle4,
+        Idle5,
+        Idle6,
+        Idle7,
+        Stand_handsup,
+        Walk,
+        Walk_handsup,
+        Run,
+        Run_handsup,
+        Launch,
+        Fall,
+        Celebration,
+        Clap,
+        Laugh
+    }
+
+    /// <summary>
     /// One entry in the avatar's clip list. It wraps either a built-in AvatarAnimation or a
     /// CustomAvatarAnimationPlayer, and IsStandard decides which one.
     /// </summary>

@@ -9,6 +9,13 @@ namespace TalbeNor
     //This is to be used by classes that will MOVE CAMERAS.
     //This file acts as the controler so that there's only one camera that uses the ProjectionMatrix.
 
+    enum ECameraStereoPass
+    {
+        STEREO_PASS_NONE,
+        STEREO_PASS_LEFT,
+        STEREO_PASS_RIGHT
+    }
+
     struct CameraWaypoint //where the camera should be and anticipate
     {
         public Vector3 m_v3fPosition;

@@ -985,7 +985,11 @@ namespace TalbeNor
 			// replaces it.
 			if(m_Level.GetStatus() != ELevelStatus.STATUS_FINISHED)
 			{
-				DrawGUI(spriteBatch);
+				// The pause menu clears m_bShowGUI, so the HUD is hidden while paused.
+				if(m_bShowGUI)
+				{
+					DrawGUI(spriteBatch);
+				}
 			}
 			else
 			{

@@ -7,6 +7,26 @@ using Microsoft.Xna.Framework.Input;
 
 namespace TalbeNor
 {
+    /// <summary>
+    /// The playable levels. The first four values are the indexes of CreateSessionScreen's level
+    /// pictures, which session property 0 carries.
+    /// </summary>
+    public enum ELevelType
+    {
+        LEVEL_FIJI = 0,
+        LEVEL_MATTERHORN = 1,
+        LEVEL_CYPRUS = 2,
+        LEVEL_DENALI = 3,
+        LEVEL_UNKNOWN
+    }
+
+    public enum ELevelStatus
+    {
+        STATUS_UNKNOWN,
+        STATUS_PLAYING,
+        STATUS_FINISHED
+    }
+
     internal class Level
     {
         // World

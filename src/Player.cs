@@ -252,7 +252,7 @@ namespace TalbeNor
 
             float fMargin = 2.0f;
 
-            if(m_Level.GetStatus() == ELevelStatus.STATUS_ACTIVE && CanDoActions())
+            if(m_Level.GetStatus() == ELevelStatus.STATUS_PLAYING && CanDoActions())
             {
                 bool bCanWalk = false;
                     

@@ -1,0 +1,1 @@
+technique Combine { pass P0 { } }

@@ -1,0 +1,28 @@
+// Stand-in for XNA Framework 3.1 (Microsoft.Xna.Framework): GameServiceContainer. Not part of the game.
+using System;
+using System.Collections.Generic;
+
+namespace Microsoft.Xna.Framework
+{
+    public class GameServiceContainer : IServiceProvider
+    {
+        readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
+
+        public void AddService(Type type, object provider)
+        {
+            services.Add(type, provider);
+        }
+
+        public object GetService(Type type)
+        {
+            object provider;
+            services.TryGetValue(type, out provider);
+            return provider;
+        }
+
+        public void RemoveService(Type type)
+        {
+            services.Remove(type);
+        }
+    }
+}
