@@ -211,6 +211,9 @@ namespace TalbeNor.Tests
                 d.Type(Keys.Space);
                 d.WaitFor("Local Match #FFFF00");
                 Assert.DoesNotContain("Player1", d.Frame);
+
+                // The session was left with the match, so a new one can be made.
+                d.StartLocalMatch();
             }
         }
 
@@ -246,6 +249,11 @@ namespace TalbeNor.Tests
 
                 using (GameDriver d = new GameDriver().ToMainMenu())
                 {
+                    // The LIVE match's scores are in the table after a restart.
+                    d.Type(Keys.Down, Keys.Down, Keys.Down, Keys.Space);
+                    Assert.Contains("1 #FFD700 | Player1 #FFD700 | 3 #FFD700 | 1 #FFD700 | 2 | Player2 | 0 | 1/1", d.Frame);
+                    d.Type(Keys.Back, Keys.Up, Keys.Up, Keys.Up);
+
                     d.StartLocalMatch();
                     for (int i = 0; i < 3; i++)
                         d.ScoreWithPlayerOne();
