@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -164,8 +165,7 @@ namespace TalbeNor.Tests
 
                 // Player2 turns towards Player1, who takes the flag.
                 d.Type(Keys.A);
-                d.Type(Keys.Right, Keys.Right, Keys.Right, Keys.Right, Keys.Right, Keys.Right, Keys.Right, Keys.Right, Keys.Right, Keys.Right,
-                       Keys.Right, Keys.Right, Keys.Right, Keys.Right, Keys.Right, Keys.Right, Keys.Right, Keys.Right, Keys.Right);
+                d.Type(Enumerable.Repeat(Keys.Right, 19).ToArray());
                 Assert.Contains("cue: Whip", d.Output);
 
                 // Player2's throw hits the carrier, who falls and drops the flag.
@@ -180,8 +180,7 @@ namespace TalbeNor.Tests
                 Assert.Equal(2, d.Output.Split("cue: Whip").Length - 1);
 
                 // Carried home, it scores; players and flag go back to their spawns.
-                d.Type(Keys.Left, Keys.Left, Keys.Left, Keys.Left, Keys.Left, Keys.Left, Keys.Left,
-                       Keys.Left, Keys.Left, Keys.Left, Keys.Left, Keys.Left, Keys.Left);
+                d.Type(Enumerable.Repeat(Keys.Left, 13).ToArray());
                 Assert.Contains("cue: Whistle_short", d.Output);
                 Assert.Contains("Player1 #00B4B4 | 1 / 3 #00B4B4 | Player2 #00B4B4 | 0 / 3 #00B4B4", d.Frame);
 
