@@ -1,4 +1,4 @@
-// Stand-in for XNA Framework 3.1 (Microsoft.Xna.Framework.Net): enums, session properties, event arguments, exception. Not part of the game.
+// Stand-in for XNA Framework 3.1 (Microsoft.Xna.Framework.Net): enums, session properties, exception. Not part of the game.
 using System;
 
 namespace Microsoft.Xna.Framework.Net
@@ -29,14 +29,6 @@ namespace Microsoft.Xna.Framework.Net
         Chat = 4
     }
 
-    public enum NetworkSessionEndReason
-    {
-        ClientSignedOut,
-        HostEndedSession,
-        RemovedByHost,
-        Disconnected
-    }
-
     public class NetworkSessionProperties
     {
         internal const int SlotCount = 32;
@@ -55,59 +47,6 @@ namespace Microsoft.Xna.Framework.Net
         public NetworkException(string message)
             : base(message)
         {
-        }
-    }
-
-    public class GameStartedEventArgs : EventArgs
-    {
-    }
-
-    public class GameEndedEventArgs : EventArgs
-    {
-    }
-
-    public class GamerJoinedEventArgs : EventArgs
-    {
-        NetworkGamer gamer;
-
-        public GamerJoinedEventArgs(NetworkGamer gamer)
-        {
-            this.gamer = gamer;
-        }
-
-        public NetworkGamer Gamer
-        {
-            get { return gamer; }
-        }
-    }
-
-    public class GamerLeftEventArgs : EventArgs
-    {
-        NetworkGamer gamer;
-
-        public GamerLeftEventArgs(NetworkGamer gamer)
-        {
-            this.gamer = gamer;
-        }
-
-        public NetworkGamer Gamer
-        {
-            get { return gamer; }
-        }
-    }
-
-    public class NetworkSessionEndedEventArgs : EventArgs
-    {
-        NetworkSessionEndReason endReason;
-
-        public NetworkSessionEndedEventArgs(NetworkSessionEndReason endReason)
-        {
-            this.endReason = endReason;
-        }
-
-        public NetworkSessionEndReason EndReason
-        {
-            get { return endReason; }
         }
     }
 }

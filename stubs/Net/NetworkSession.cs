@@ -21,18 +21,6 @@ namespace Microsoft.Xna.Framework.Net
         // Packets sent since the last Update, delivered by Update in the order sent.
         List<KeyValuePair<LocalNetworkGamer, Packet>> outgoing = new List<KeyValuePair<LocalNetworkGamer, Packet>>();
 
-        // Events happen when the state changes and are raised by the next Update, as in XNA.
-        List<Action> pendingEvents = new List<Action>();
-
-        public event EventHandler<GameStartedEventArgs> GameStarted;
-        public event EventHandler<GameEndedEventArgs> GameEnded;
-        public event EventHandler<GamerJoinedEventArgs> GamerJoined;
-#pragma warning disable 67
-        // Nobody leaves and the session never ends by itself: there is no other console and no sign-out.
-        public event EventHandler<GamerLeftEventArgs> GamerLeft;
-        public event EventHandler<NetworkSessionEndedEventArgs> SessionEnded;
-#pragma warning restore 67
-
         NetworkSession(NetworkSessionType sessionType, List<SignedInGamer> gamers, NetworkSessionProperties properties)
         {
             this.sessionType = sessionType;
@@ -60,13 +48,6 @@ namespace Microsoft.Xna.Framework.Net
                 }
                 allGamers.Add(gamer);
                 localGamers.Add(gamer);
-                pendingEvents.Add(delegate
-                {
-                    if (GamerJoined != null)
-                    {
-                        GamerJoined(this, new GamerJoinedEventArgs(gamer));
-                    }
-                });
             }
         }
 
@@ -169,13 +150,6 @@ namespace Microsoft.Xna.Framework.Net
         public void StartGame()
         {
             sessionState = NetworkSessionState.Playing;
-            pendingEvents.Add(delegate
-            {
-                if (GameStarted != null)
-                {
-                    GameStarted(this, new GameStartedEventArgs());
-                }
-            });
         }
 
         // Back to the lobby; as in XNA the ready flags are cleared at the end of every game.
@@ -186,16 +160,9 @@ namespace Microsoft.Xna.Framework.Net
             {
                 gamer.ready = false;
             }
-            pendingEvents.Add(delegate
-            {
-                if (GameEnded != null)
-                {
-                    GameEnded(this, new GameEndedEventArgs());
-                }
-            });
         }
 
-        // Delivers the packets sent since the last Update, then raises the events that happened.
+        // Delivers the packets sent since the last Update.
         public void Update()
         {
             foreach (KeyValuePair<LocalNetworkGamer, Packet> item in outgoing)
@@ -203,20 +170,12 @@ namespace Microsoft.Xna.Framework.Net
                 item.Key.inbox.Enqueue(item.Value);
             }
             outgoing.Clear();
-
-            List<Action> events = new List<Action>(pendingEvents);
-            pendingEvents.Clear();
-            foreach (Action raise in events)
-            {
-                raise();
-            }
         }
 
         public void Dispose()
         {
             isDisposed = true;
             outgoing.Clear();
-            pendingEvents.Clear();
         }
 
         internal void Send(LocalNetworkGamer sender, PacketWriter data, NetworkGamer recipient)
