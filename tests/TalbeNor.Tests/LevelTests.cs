@@ -218,5 +218,26 @@ namespace TalbeNor.Tests
                 Assert.Equal(2, f.Level.GetWinnerGamerId());
             }
         }
+
+        [Fact]
+        public void EveryLevelLoadsWithItsFlyers()
+        {
+            foreach (ELevelType eLevel in new[] { ELevelType.LEVEL_FIJI, ELevelType.LEVEL_MATTERHORN, ELevelType.LEVEL_CYPRUS, ELevelType.LEVEL_DENALI })
+            {
+                using (LevelFixture f = new LevelFixture(initLevel: false))
+                {
+                    Assert.True(f.Level.Init(f.World, eLevel, 3, null));
+                    Assert.NotNull(f.World.GetDynamicSceneObject("flyer0"));
+                    // Matterhorn and Cyprus carry a second flyer.
+                    bool bTwoFlyers = eLevel == ELevelType.LEVEL_MATTERHORN || eLevel == ELevelType.LEVEL_CYPRUS;
+                    Assert.Equal(bTwoFlyers, f.World.GetDynamicSceneObject("flyer1") != null);
+                }
+            }
+
+            using (LevelFixture f = new LevelFixture(initLevel: false))
+            {
+                Assert.False(f.Level.Init(f.World, ELevelType.LEVEL_UNKNOWN, 3, null));
+            }
+        }
     }
 }
