@@ -120,11 +120,6 @@ namespace Microsoft.Xna.Framework.Input
             get { return new GamePadButtons(buttons); }
         }
 
-        public GamePadDPad DPad
-        {
-            get { return new GamePadDPad(buttons); }
-        }
-
         public GamePadThumbSticks ThumbSticks
         {
             get { return new GamePadThumbSticks(leftStick, Vector2.Zero); }
@@ -150,32 +145,7 @@ namespace Microsoft.Xna.Framework.Input
             this.buttons = buttons;
         }
 
-        public ButtonState A { get { return State(Input.Buttons.A); } }
-        public ButtonState B { get { return State(Input.Buttons.B); } }
-        public ButtonState X { get { return State(Input.Buttons.X); } }
-        public ButtonState Y { get { return State(Input.Buttons.Y); } }
         public ButtonState Start { get { return State(Input.Buttons.Start); } }
-        public ButtonState Back { get { return State(Input.Buttons.Back); } }
-
-        ButtonState State(Buttons button)
-        {
-            return (buttons & button) != 0 ? ButtonState.Pressed : ButtonState.Released;
-        }
-    }
-
-    public struct GamePadDPad
-    {
-        readonly Buttons buttons;
-
-        internal GamePadDPad(Buttons buttons)
-        {
-            this.buttons = buttons;
-        }
-
-        public ButtonState Up { get { return State(Input.Buttons.DPadUp); } }
-        public ButtonState Down { get { return State(Input.Buttons.DPadDown); } }
-        public ButtonState Left { get { return State(Input.Buttons.DPadLeft); } }
-        public ButtonState Right { get { return State(Input.Buttons.DPadRight); } }
 
         ButtonState State(Buttons button)
         {
