@@ -107,10 +107,13 @@ namespace TalbeNor
             //convert to WP
             bFOVValid = AddWayPoint(dummyPosition, dummyTarget);
 
-            // Precondition: the list must hold at least one waypoint here, or indexing [0] throws.
+            // A new camera whose first waypoint was rejected has none, and Init returns false.
             // Index 0 is the first waypoint ever added, not necessarily the one added by this
             // call.
-            m_LastWayPoint = m_aWayPoints[0];
+            if (m_aWayPoints.Count > 0)
+            {
+                m_LastWayPoint = m_aWayPoints[0];
+            }
 
             // The camera starts stationary at its first waypoint, even though AddWayPoint set the
             // moving flag.
@@ -137,7 +140,7 @@ namespace TalbeNor
         //This function converts LevelGeometry's dummies to CameraWaypoints.
         public bool AddWayPoint(ModelBone dummyPosition, ModelBone dummyTarget)
         {
-            bool bFOVValid = true;
+            bool bFOVValid = false;
 
             //convert to WP
             CameraWaypoint WP;
@@ -145,7 +148,7 @@ namespace TalbeNor
             WP.m_v3fTarget = dummyTarget.Transform.Translation;
             WP.m_bStop = false; //always default as a prerequisite wp
             // If the name has fewer than five '_' parts, this -90 is kept and bFOVValid stays
-            // true, so the waypoint is still added.
+            // false, so the waypoint is not added.
             WP.m_fFov = -90.0f;
 
             // For example, "a_b_c_d_45" splits into five parts and gives "45" at index 4.
@@ -163,8 +166,9 @@ namespace TalbeNor
                     WP.m_fFov += (iDecimals * iDigit);
                     iDecimals /= 10;
                 }
-                // The valid range is exclusive: 0 and 360 are both rejected.
-                bFOVValid = (WP.m_fFov > 0.0f && WP.m_fFov < 360.0f); //if it made it, it's valid. we're good.
+                // The valid range is exclusive: 0 and 180, which the projection can't take, are
+                // both rejected.
+                bFOVValid = (WP.m_fFov > 0.0f && WP.m_fFov < 180.0f); //if it made it, it's valid. we're good.
             }
 
             //are we good?
@@ -184,7 +188,7 @@ namespace TalbeNor
             WP.m_v3fPosition = v3fPosition;
             WP.m_v3fTarget = v3fTarget;
             // Out-of-range FOVs fall back to the current FOV instead of rejecting the waypoint.
-            WP.m_fFov = ((fFov > 0.0f && fFov < 360.0f) ? fFov : m_fFOV); //keep the current FOV if it is not valid
+            WP.m_fFov = ((fFov > 0.0f && fFov < 180.0f) ? fFov : m_fFOV); //keep the current FOV if it is not valid
             WP.m_bStop = bStop;
 
             m_aWayPoints.Add(WP);
@@ -240,8 +244,10 @@ namespace TalbeNor
                 m_v3fPosition += (v3fCurrentPos - m_LastWayPoint.m_v3fPosition) * fElapsedSec * m_fMovingSpeed;
                 m_v3fTarget += (v3fCurrentTarget - m_LastWayPoint.m_v3fTarget) * fElapsedSec * m_fMovingSpeed;
 
-                // Check if we're close to the destination.
-                if (Vector3.Distance(m_v3fPosition, v3fCurrentPos) < 0.1f)
+                // Check if we're close to the destination, or a long step has taken us the whole
+                // way from the last waypoint or past it.
+                if (Vector3.Distance(m_v3fPosition, v3fCurrentPos) < 0.1f ||
+                    Vector3.Distance(m_v3fPosition, m_LastWayPoint.m_v3fPosition) >= Vector3.Distance(v3fCurrentPos, m_LastWayPoint.m_v3fPosition))
                 {
                     // Check if we're full circle.
                     if (m_aWayPoints.Count == 1)
@@ -258,6 +264,10 @@ namespace TalbeNor
                     }
                     else
                     {
+                        // Snap onto the waypoint, which a long step may have passed.
+                        m_v3fPosition = v3fCurrentPos;
+                        m_v3fTarget = v3fCurrentTarget;
+
                         // While we're on our way, update the waypoint pointers.
                         m_LastWayPoint.m_v3fPosition = m_v3fPosition;
                         m_LastWayPoint.m_v3fTarget = m_v3fTarget;

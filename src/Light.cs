@@ -100,9 +100,9 @@ namespace TalbeNor
 
                 float fDistanceToTarget = Vector3.Distance(m_v3fPosition, v3fTarget);
 
-                // Overshooting by more than 0.1 in one frame keeps the light moving past its
-                // target.
-                if(fDistanceToTarget < 0.1f)
+                // A long step can pass the target without coming within 0.1, so having gone the
+                // whole way from the origin counts as arriving too.
+                if(fDistanceToTarget < 0.1f || Vector3.Distance(m_v3fPosition, m_v3fOrigin) >= Vector3.Distance(v3fTarget, m_v3fOrigin))
                 {
                     if(m_aPath.Count == 1)
                     {
@@ -112,6 +112,7 @@ namespace TalbeNor
                     }
                     else
                     {
+                        m_v3fPosition = v3fTarget;
                         m_v3fOrigin = m_v3fPosition;
                         m_iCurrentWaypoint = (m_aPath.Count + m_iCurrentWaypoint + 1) % m_aPath.Count;
                     }

@@ -14,7 +14,8 @@ namespace TalbeNor
         /// <summary>
         /// Constructor for the pausemenu.  Display options to continue/quit
         /// </summary>
-        /// <param name="bRetry">When false, the continue option closes the menu.</param>
+        /// <param name="bRetry">When false, the continue option closes the menu; when true, it
+        /// restarts the level first.</param>
         public PauseMenuScreen(GameMode gameMode, bool bRetry, string sMenuName, string sContinueOption, Game game, GraphicsDeviceManager graphics)
             : base(sMenuName)
         {
@@ -35,6 +36,10 @@ namespace TalbeNor
             {
                 // Continue reuses the cancel path, so it restores the GUI and closes the menu.
                 ContinueMenuEntry.Selected += OnCancel;
+            }
+            else
+            {
+                ContinueMenuEntry.Selected += RetryLevelSelected;
             }
 
             exitMenuEntry.Selected += QuitGameMenuEntrySelected;

@@ -372,7 +372,11 @@ namespace TalbeNor
                     // Player.SetRotation is bypassed, so the offset is applied here directly.
                     fRotation = -MathHelper.ToDegrees(fRotation) + 90.0f;
 
-                    m_Avatar.SetRotation(Vector3.UnitY * fRotation);
+                    // A client already at the server position has no delta, and keeps its heading.
+                    if(v2fDelta != Vector2.Zero)
+                    {
+                        m_Avatar.SetRotation(Vector3.UnitY * fRotation);
+                    }
 
                     if(m_Avatar.GetAnimationType() != EAnimationType.Launch)
                     {

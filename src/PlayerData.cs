@@ -114,6 +114,7 @@ namespace TalbeNor
         {
             m_bYetSaved = false;
             m_bNewLevelAward = false;
+            m_fCurrentTime = 0.0f;
             m_bVibrateLeft = false;
             m_bVibrateRight = false;
             m_fVibrationRightTime = 0.0f;

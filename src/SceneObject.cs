@@ -86,13 +86,15 @@ namespace TalbeNor
         {
             bool bResult = true;
 
-            List<ModelBone> dummies = scene.GetDummiesStartedWith("wp_" + m_sName);
+            List<ModelBone> dummies = scene.GetDummiesStartedWith("wp_" + m_sName + "_");
             int iDummyCount = dummies.Count;
             bResult = iDummyCount > 0 && iDummyCount < 100;
 
             if(bResult)
             {
                 m_aPath.Clear();
+                m_iCurrentWaypoint = 0;
+                m_v3fOrigin = m_v3fPosition;
             }
 
             // Dummies are looked up by index rather than taken from the sorted list, so a missing
@@ -107,7 +109,8 @@ namespace TalbeNor
                 sNum += i.ToString();
                 Vector3 v3fTarget = scene.GetDummyTransform("wp_" + m_sName + sNum).Translation;
                 // AddWayPoint only snaps to the first point if the object is not already moving,
-                // so a reload on a moving object keeps its position and current waypoint index.
+                // so a reload on a moving object keeps its position and heads for the new first
+                // point.
                 AddWayPoint(v3fTarget);
             }
 
@@ -134,9 +137,9 @@ namespace TalbeNor
 
                 float fDistanceToTarget = Vector3.Distance(m_v3fPosition, v3fTarget);
                 
-                // The 0.1 tolerance must exceed the largest single-frame step. A long segment or a
-                // large frame time can overshoot the target and never get this close.
-                if(fDistanceToTarget < 0.1f)
+                // A long segment or a large frame time can step past the target without coming
+                // within 0.1, so having gone the whole way from the origin counts as arriving too.
+                if(fDistanceToTarget < 0.1f || Vector3.Distance(m_v3fPosition, m_v3fOrigin) >= Vector3.Distance(v3fTarget, m_v3fOrigin))
                 {
                     // A single-point path is a one-shot move that ends by snapping exactly onto
                     // the point.
@@ -148,6 +151,7 @@ namespace TalbeNor
                     }
                     else
                     {
+                        m_v3fPosition = v3fTarget;
                         m_v3fOrigin = m_v3fPosition;
                         // Advances cyclically, so the last waypoint is followed by the first.
                         // Adding Count keeps the value non-negative.

@@ -330,10 +330,10 @@ namespace TalbeNor
 		        }
 	        }
 	        // if no default camera specified in scene then use the first one in the list
-	        if(m_CurrentCamera == null)
+	        if(m_CurrentCamera == null && m_aCameras.Count > 0)
 	        {
-		        // This runs even after a failed bind. An empty m_aCameras makes this index throw,
-		        // so a scene needs at least one bound camera.
+		        // This runs even after a failed bind. With no bound camera bError is false, and
+		        // SetScene returns null.
 		        m_CurrentCamera = m_aCameras[0];
 	        }
 
@@ -732,7 +732,7 @@ namespace TalbeNor
 	    private void DrawQuad(Texture2D texture, Effect effect)
 	    {
 		    effect.Begin();
-			m_SpriteBatch.Begin(SpriteBlendMode.None,SpriteSortMode.Deferred,SaveStateMode.SaveState);
+			m_SpriteBatch.Begin(SpriteBlendMode.None,SpriteSortMode.Immediate,SaveStateMode.SaveState);
 
             foreach (EffectPass pass in effect.CurrentTechnique.Passes)
 		    {

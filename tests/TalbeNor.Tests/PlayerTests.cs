@@ -108,5 +108,22 @@ namespace TalbeNor.Tests
                 Assert.Equal(EAnimationType.Stand_handsup, After(0, 0));
             }
         }
+
+        [Fact]
+        public void AClientTurnsTowardTheServerPositionAndKeepsItsHeadingThere()
+        {
+            using (LevelFixture f = new LevelFixture())
+            {
+                Player player = f.AddPlayer(1);
+                player.m_bIsMovingFromServer = true;
+                player.m_v3fNewPosFromServer = new Vector3(-30, 0, 1);
+                f.Level.Update(LevelFixture.Dt, false);
+                Assert.Equal(new Vector3(-30, 0, 1), player.GetPosition());
+                Assert.Equal(-90, player.GetRotation().Y);
+
+                f.Level.Update(LevelFixture.Dt, false);
+                Assert.Equal(-90, player.GetRotation().Y);
+            }
+        }
     }
 }

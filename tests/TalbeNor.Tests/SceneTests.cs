@@ -17,7 +17,7 @@ namespace TalbeNor.Tests
             using (LevelFixture f = new LevelFixture(initLevel: false))
             {
                 folder.WriteX("Cams", ("c_a_pos_00_60", Vector3.Zero), ("c_a_tar_00", -Vector3.UnitZ),
-                    ("c_a_pos_01_359", Vector3.UnitX), ("c_a_pos_01_360", Vector3.UnitX), ("c_a_pos_01_0", Vector3.UnitX),
+                    ("c_a_pos_01_179", Vector3.UnitX), ("c_a_pos_01_180", Vector3.UnitX), ("c_a_pos_01_0", Vector3.UnitX),
                     ("c_a_pos_01", Vector3.UnitX));
                 Model model = folder.LoadModel(f.Game, "Cams");
                 ModelBone Bone(string sName) => model.Bones.Single(b => b.Name == sName);
@@ -28,12 +28,16 @@ namespace TalbeNor.Tests
                 Assert.Equal(60, camera.GetFOV());
                 LevelFixture.Near(Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(60), 1280.0f / 720.0f, 1, 1000), camera.m_ProjMatrix);
 
-                // Only 0 < FOV < 360 is valid; a name with no fifth part keeps the -90 placeholder,
-                // which counts as valid.
-                Assert.True(camera.AddWayPoint(Bone("c_a_pos_01_359"), target));
-                Assert.False(camera.AddWayPoint(Bone("c_a_pos_01_360"), target));
+                // Only 0 < FOV < 180 is valid; a name with no fifth part has none.
+                Assert.True(camera.AddWayPoint(Bone("c_a_pos_01_179"), target));
+                Assert.False(camera.AddWayPoint(Bone("c_a_pos_01_180"), target));
                 Assert.False(camera.AddWayPoint(Bone("c_a_pos_01_0"), target));
-                Assert.True(camera.AddWayPoint(Bone("c_a_pos_01"), target));
+                Assert.False(camera.AddWayPoint(Bone("c_a_pos_01"), target));
+
+                // A new camera whose first waypoint is rejected fails to init, on the default FOV.
+                Camera rejected = new Camera(f.World, "b");
+                Assert.False(rejected.Init(Bone("c_a_pos_01_0"), target));
+                Assert.Equal(49, rejected.GetFOV());
             }
         }
 
@@ -50,11 +54,17 @@ namespace TalbeNor.Tests
                 Model model = folder.LoadModel(f.Game, "Path");
                 ModelBone Bone(string sName) => model.Bones.Single(bone => bone.Name == sName);
 
-                Camera camera = new Camera(f.World, "m");
-                camera.Init(Bone("c_m_pos_00_45"), Bone("c_m_tar_00"));
-                camera.AddWayPoint(Bone("c_m_pos_01_45"), Bone("c_m_tar_01"));
-                camera.AddWayPoint(Bone("c_m_pos_02_45"), Bone("c_m_tar_02"));
-                camera.SetSpeed(1);
+                Camera MakeCamera()
+                {
+                    Camera made = new Camera(f.World, "m");
+                    made.Init(Bone("c_m_pos_00_45"), Bone("c_m_tar_00"));
+                    made.AddWayPoint(Bone("c_m_pos_01_45"), Bone("c_m_tar_01"));
+                    made.AddWayPoint(Bone("c_m_pos_02_45"), Bone("c_m_tar_02"));
+                    made.SetSpeed(1);
+                    return made;
+                }
+
+                Camera camera = MakeCamera();
 
                 // Each leg takes 1 / speed seconds: two updates of 0.5 s.
                 for (int i = 0; i < 3; i++)
@@ -68,6 +78,14 @@ namespace TalbeNor.Tests
                 LevelFixture.Near(c, camera.GetPosition());
                 LevelFixture.Near(c + lookAhead, camera.m_v3fTarget);
                 LevelFixture.Near(Matrix.CreateLookAt(c, c + lookAhead, Vector3.Up), camera.GetViewMatrix());
+
+                // Steps of 0.3 of a leg pass each waypoint by 0.2 of it: the camera still stops
+                // on the last one.
+                Camera longSteps = MakeCamera();
+                for (int i = 0; i < 20; i++)
+                    longSteps.Update(0.3f);
+                LevelFixture.Near(c, longSteps.GetPosition());
+                LevelFixture.Near(c + lookAhead, longSteps.m_v3fTarget);
             }
         }
 
@@ -141,6 +159,29 @@ namespace TalbeNor.Tests
 
                 SceneObject ghost = f.World.AddDynamicSceneObject("ghost", "Models\\Fiji\\Fiji_flyer", Vector3.Zero);
                 Assert.False(ghost.LoadRouteFromScene(f.World.GetScene()));
+
+                // A shorter route read on the way, beside another object's whose name starts
+                // with this one's, is one point: long steps take the flyer there and it stops.
+                using (TempFolder folder = new TempFolder())
+                {
+                    folder.WriteX("Route", ("wp_flyer0_00", new Vector3(0, 40, 0)), ("wp_flyer01_00", new Vector3(9, 9, 9)));
+                    SceneObject route = new SceneObject();
+                    route.Init(f.World, "Route", folder.LoadModel(f.Game, "Route"));
+                    f.World.Update(0.5f);
+                    Assert.True(flyer.LoadRouteFromScene(route));
+                    for (int i = 0; i < 60; i++)
+                        f.World.Update(0.3f);
+                    LevelFixture.Near(new Vector3(0, 40, 0), flyer.m_v3fPosition);
+                }
+
+                // A light's long steps pass its waypoint too, and it turns back there.
+                Light light = new Light();
+                light.Init(f.World, "lamp", Vector3.Zero, 100);
+                light.AddWayPoint(new Vector3(10, 0, 0));
+                light.SetSpeed(1);
+                for (int i = 0; i < 5; i++)
+                    light.Update(0.3f);
+                LevelFixture.Near(new Vector3(10, 0, 0), light.m_v3fPosition);
             }
         }
 
@@ -188,6 +229,16 @@ namespace TalbeNor.Tests
                         f.World.Update(0.1f);
                     LevelFixture.Near(new Vector3(1, 2, 13), a.GetPosition());
                     LevelFixture.Near(new Vector3(0, 0, 10), a.m_v3fTarget);
+                }
+            }
+
+            // A scene whose only camera has no FOV binds none and fails to load.
+            using (TempFolder folder = new TempFolder())
+            {
+                folder.WriteX("Bare", ("c_a_pos_00", Vector3.UnitY), ("c_a_tar_00", Vector3.Zero));
+                using (LevelFixture f = new LevelFixture(folder.Path, false, false))
+                {
+                    Assert.Null(f.World.SetScene("Bare", "Bare"));
                 }
             }
         }
