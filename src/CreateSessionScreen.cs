@@ -304,7 +304,7 @@ namespace TalbeNor
                 spriteBatch.Draw(m_SelectionBackground, new Vector2(safeArea.Center.X - m_SelectionBackground.Width / 2,
                 safeArea.Center.Y - m_SelectionBackground.Height / 2), new Color(Color.White, TransitionAlpha));
             else
-                spriteBatch.Draw(m_SelectionBackground, new Vector2(safeArea.Center.X - m_SelectionBackground.Width * 0.4f / 2, safeArea.Bottom - 32 - m_SelectionBackground.Height / 2),null,new Color(Color.White, TransitionAlpha),0f,Vector2.Zero,0.4f,SpriteEffects.None,0f);
+                spriteBatch.Draw(m_SelectionBackground, new Vector2(safeArea.Center.X - m_SelectionBackground.Width * 0.4f / 2, safeArea.Bottom - 32 - m_SelectionBackground.Height * 0.4f / 2),null,new Color(Color.White, TransitionAlpha),0f,Vector2.Zero,0.4f,SpriteEffects.None,0f);
             float Scale = 1;
             // The step is one level-texture width along X only, so the four pictures sit edge to
             // edge on one row starting 16 pixels inside the safe area.

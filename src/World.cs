@@ -122,6 +122,7 @@ namespace TalbeNor
                 m_RenderTarget2.Dispose();
             if (m_EffectCombine != null)
                 m_EffectCombine.Dispose();
+            m_SpriteBatch.Dispose();
             m_aCameras.Clear();
             m_aLights.Clear();
             m_aDynamicSceneObjects.Clear();

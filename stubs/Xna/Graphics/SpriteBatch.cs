@@ -73,6 +73,10 @@ namespace Microsoft.Xna.Framework.Graphics
             RecordText(spriteFont, text, color);
         }
 
+        public void Dispose()
+        {
+        }
+
         void RecordTexture(Texture2D texture, Color color)
         {
             if (texture == null)
