@@ -87,15 +87,14 @@ namespace TalbeNor
             {
                 GraphicsDevice device = graphics.GraphicsDevice;
 
-                PresentationParameters gd = device.PresentationParameters;
-                int iVpWidth = gd.BackBufferWidth;
-	            int iVpHeight = gd.BackBufferHeight;
-	            SurfaceFormat surfaceFormat = gd.BackBufferFormat;
+                PresentationParameters presentationParams = device.PresentationParameters;
+                int iVpWidth = presentationParams.BackBufferWidth;
+	            int iVpHeight = presentationParams.BackBufferHeight;
 
                 // Both eye targets match the back buffer's size and multisampling at construction.
                 // They are not recreated if the back buffer changes later.
-                m_RenderTarget1 = new RenderTarget2D(device, iVpWidth, iVpHeight, 1, SurfaceFormat.Color,gd.MultiSampleType,gd.MultiSampleQuality);
-                m_RenderTarget2 = new RenderTarget2D(device, iVpWidth, iVpHeight, 1, SurfaceFormat.Color,gd.MultiSampleType,gd.MultiSampleQuality);
+                m_RenderTarget1 = new RenderTarget2D(device, iVpWidth, iVpHeight, 1, SurfaceFormat.Color,presentationParams.MultiSampleType,presentationParams.MultiSampleQuality);
+                m_RenderTarget2 = new RenderTarget2D(device, iVpWidth, iVpHeight, 1, SurfaceFormat.Color,presentationParams.MultiSampleType,presentationParams.MultiSampleQuality);
                 // The combine effect exists only when stereo is enabled, and DrawQuad uses it
                 // without a null check.
                 m_EffectCombine = content.Load<Effect>("Stereo/Combine");
@@ -167,36 +166,35 @@ namespace TalbeNor
 	    ////////////////////////////////////////////////////////////////
         public SceneObject SetScene(string sName, string sFile)
         {
-	        // Here and below, bError is true on success and false on failure.
-	        bool bError = true;
+	        bool bRes = true;
 
 	        Model sceneModel = m_Content.Load<Model>(sFile);
-	        bError = (!(sceneModel == null));
+	        bRes = (sceneModel != null);
 	        SceneObject pScene = new SceneObject();
 	        Matrix xMatrix = Matrix.Identity;
 
-	        if(bError == true)
+	        if(bRes == true)
 	        {
-		        bError = pScene.Init(this, sName, sceneModel);
+		        bRes = pScene.Init(this, sName, sceneModel);
 	        }
 
 	        // The scene becomes current before the camera and light passes because both read
 	        // m_Scene. A null return does not undo m_Scene or any cameras and lights already
 	        // added.
-	        if(bError == true)
+	        if(bRes == true)
 	        {
 		        // set to the current scene
 		        m_Scene = pScene;
 
 		        // bind cameras
-		        bError = ProcessSceneCameras();
+		        bRes = ProcessSceneCameras();
 
 		        // bind lights
-		        if(bError == true)
+		        if(bRes == true)
 		        {
-			        bError = ProcessSceneLights();
+			        bRes = ProcessSceneLights();
 		        }
-		        if(bError == true)
+		        if(bRes == true)
 		        {
 			        // The scene is submitted once with Scene lifespan at the identity transform.
 			        // The render manager keeps it across frames, so Draw never resubmits it.
@@ -205,7 +203,7 @@ namespace TalbeNor
 	        }
 
 	        // clean up
-	        if(bError == false)
+	        if(bRes == false)
 	        {
                 pScene = null;
 	        }
@@ -232,13 +230,13 @@ namespace TalbeNor
 	    ////////////////////////////////////////////////////////////////
         private bool ProcessSceneLights()
         {
-	        bool bError = (m_Scene != null);
+	        bool bRes = (m_Scene != null);
 
-	        if(bError == true)
+	        if(bRes == true)
 	        {
-                List<ModelBone> listCams = m_Scene.GetDummiesStartedWith("l_");
+                List<ModelBone> listLights = m_Scene.GetDummiesStartedWith("l_");
 
-		        foreach (ModelBone bone in listCams)
+		        foreach (ModelBone bone in listLights)
 		        {
                     // find light tags and convert to usable lights
                     string sLightName = m_Scene.GetDummyShortName(bone.Name);
@@ -249,12 +247,12 @@ namespace TalbeNor
                     Light newLight = AddLight(sLightName, bone.Transform.Translation, 1000.0f);
                     if (newLight == null)
                     {
-                        bError = false;
+                        bRes = false;
                     }
 		        }
 	        }
 
-	        return bError;
+	        return bRes;
         }
 
 	    ////////////////////////////////////////////////////////////////
@@ -265,21 +263,21 @@ namespace TalbeNor
 	    ////////////////////////////////////////////////////////////////
         private bool ProcessSceneCameras()
         {
-	        bool bError = (m_Scene != null);
+	        bool bRes = (m_Scene != null);
 
-	        if(bError == true)
+	        if(bRes == true)
 	        {
                 List<ModelBone> listCams = m_Scene.GetDummiesStartedWith("c_");
 
                 // Cameras must be in pairs for target and position
-                bError = (listCams.Count % 2 == 0 && listCams.Count > 0);
+                bRes = (listCams.Count % 2 == 0 && listCams.Count > 0);
 
-		        if(bError == true)
+		        if(bRes == true)
 		        {
 			        // i is never incremented and stays 0. The loop advances only because each
 			        // bound camera's _pos and _tar bones are removed from listCams, and it stops
 			        // at the first failure.
-			        for(int i = 0; (bError && i < listCams.Count); )
+			        for(int i = 0; (bRes && i < listCams.Count); )
 			        {
                         string sShortName;
 
@@ -292,18 +290,18 @@ namespace TalbeNor
                         List<ModelBone> listCamPos = m_Scene.GetDummiesStartedWith(sShortName + "_pos");
                         List<ModelBone> listCamTarget = m_Scene.GetDummiesStartedWith(sShortName + "_tar");
 
-                        bError = (listCamPos.Count == listCamTarget.Count);
+                        bRes = (listCamPos.Count == listCamTarget.Count);
 
-                        if (bError)
+                        if (bRes)
                         {
                             Camera newCamera = AddCamera(sLongName);
 
-                            bError = newCamera.Init(listCamPos[0], listCamTarget[0]);
+                            bRes = newCamera.Init(listCamPos[0], listCamTarget[0]);
 
                             listCams.Remove(listCamPos[0]);
                             listCams.Remove(listCamTarget[0]);
                             
-                            if (bError)
+                            if (bRes)
                             {
                                 // Index j pairs the j-th position with the j-th target, so both
                                 // lists must come back in matching order. Index 0 already went to
@@ -333,12 +331,12 @@ namespace TalbeNor
 	        // if no default camera specified in scene then use the first one in the list
 	        if(m_CurrentCamera == null && m_aCameras.Count > 0)
 	        {
-		        // This runs even after a failed bind. With no bound camera bError is false, and
+		        // This runs even after a failed bind. With no bound camera bRes is false, and
 		        // SetScene returns null.
 		        m_CurrentCamera = m_aCameras[0];
 	        }
 
-	        return bError;
+	        return bRes;
         }
 
 	    ////////////////////////////////////////////////////////////////
@@ -350,19 +348,19 @@ namespace TalbeNor
 	    ////////////////////////////////////////////////////////////////
 	    public SceneObject AddSceneObject(string sName, string sFile, Vector3 vPos)
         {
-		    bool bError = true;
+		    bool bRes = true;
 
 		    Model sceneModel = m_Content.Load<Model>(sFile);
-		    bError = (!(sceneModel == null));
+		    bRes = (sceneModel != null);
 		    SceneObject pScene = new SceneObject();
 		    Matrix xMat=Matrix.Identity;
 
-		    if(bError == true)
+		    if(bRes == true)
 		    {
-			    bError = pScene.Init(this, sName, sceneModel);
+			    bRes = pScene.Init(this, sName, sceneModel);
 		    }
 
-		    if(bError == true)
+		    if(bRes == true)
 		    {
 			    // set to the current scene
 			    pScene.m_v3fPosition = vPos;
@@ -375,7 +373,7 @@ namespace TalbeNor
 		    }
 
 		    // clean up
-		    if(bError == false)
+		    if(bRes == false)
 		    {
                 pScene = null;
 		    }
@@ -392,17 +390,17 @@ namespace TalbeNor
 	    ////////////////////////////////////////////////////////////////
 	    public SceneObject AddDynamicSceneObject(string sName, string sFile, Vector3 vPos)
         {
-		    bool bError = true;
+		    bool bRes = true;
 
 		    Model sceneModel = m_Content.Load<Model>(sFile);
-		    bError = (!(sceneModel == null));
+		    bRes = (sceneModel != null);
 		    SceneObject pScene = new SceneObject();
 
-		    if(bError == true)
+		    if(bRes == true)
 		    {
-			    bError = pScene.Init(this, sName, sceneModel);
+			    bRes = pScene.Init(this, sName, sceneModel);
 
-                if (bError == true)
+                if (bRes == true)
                 {
 			        // set to the current scene
 			        pScene.m_v3fPosition = vPos;
@@ -413,7 +411,7 @@ namespace TalbeNor
 		    }
 
 		    // clean up
-		    if(bError == false)
+		    if(bRes == false)
 		    {
                 pScene = null;
 		    }
@@ -431,12 +429,12 @@ namespace TalbeNor
         {
 		    // Any object is accepted, including duplicates, and the result is always true. A
 		    // duplicate is updated and drawn once per entry.
-		    bool bError = true;
+		    bool bRes = true;
 
 		    // set to the current scene
 		    m_aDynamicSceneObjects.Add(so);
 
-		    return bError;
+		    return bRes;
 	    }
 
 	    ////////////////////////////////////////////////////////////////
@@ -449,9 +447,9 @@ namespace TalbeNor
         {
 		    // Removes the first matching entry and returns false when the object is not in the
 		    // list.
-		    bool bError = m_aDynamicSceneObjects.Remove(so);
+		    bool bRes = m_aDynamicSceneObjects.Remove(so);
 
-		    return bError;
+		    return bRes;
 	    }
 
 	    public Light AddLight(string sName, Vector3 v3fPos, float fRange)

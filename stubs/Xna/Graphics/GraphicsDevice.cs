@@ -37,8 +37,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public int BackBufferHeight { get; set; }
 
-        public SurfaceFormat BackBufferFormat { get; set; }
-
         public MultiSampleType MultiSampleType { get; set; }
 
         public int MultiSampleQuality { get; set; }
@@ -86,7 +84,6 @@ namespace Microsoft.Xna.Framework.Graphics
         {
             PresentationParameters.BackBufferWidth = width;
             PresentationParameters.BackBufferHeight = height;
-            PresentationParameters.BackBufferFormat = SurfaceFormat.Color;
             PresentationParameters.MultiSampleType = multiSampleType;
             PresentationParameters.MultiSampleQuality = 0;
             Viewport viewport = new Viewport();
