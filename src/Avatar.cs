@@ -400,8 +400,8 @@ namespace TalbeNor
             // going.
             if(m_eCurrentAnim > EAnimationType.Idle7)
             {
-                // The upper bound is exclusive, so this picks 0 to 6.
-                m_eCurrentAnim = (EAnimationType)m_Random.Next(0, 7);
+                // The upper bound is exclusive, so this picks Idle1 to Idle7.
+                m_eCurrentAnim = (EAnimationType)m_Random.Next((int)EAnimationType.Idle1, (int)EAnimationType.Idle7 + 1);
             
                 m_BlendedAnimation.Play(m_aAnimations[(int)m_eCurrentAnim]);
 

@@ -397,14 +397,13 @@ namespace TalbeNor
 
 					m_fFinishAnimationChange += fElapsedSec;
 					// Once the end scene is up, every second one random crowd avatar picks a new
-					// animation from values 14 or 15 of EAnimationType, since the upper bound of
-					// Next is exclusive.
+					// animation, Celebration or Clap, since the upper bound of Next is exclusive.
 					if(m_fFinishAnimationChange > 1.0f)
 					{
 						m_fFinishAnimationChange = 0.0f;
 						
 						int nAvatar = m_Random.Next(avatarlist.Count);
-						avatarlist[nAvatar].SetAnimation((EAnimationType)m_Random.Next(14,16));
+						avatarlist[nAvatar].SetAnimation((EAnimationType)m_Random.Next((int)EAnimationType.Celebration,(int)EAnimationType.Laugh));
 					}
 				}
 			}
@@ -900,15 +899,12 @@ namespace TalbeNor
         /// </summary>
         public void HandleInput(InputState input)
         {
-            Camera viewingCamera = m_World.GetActiveCamera();
-            
 			// Check for pressed buttons, and send them via network
 			foreach(LocalNetworkGamer localGamer in m_NetworkSession.LocalGamers)
 			{
 				int					nCurrentPlayerIndex = (int)localGamer.SignedInGamer.PlayerIndex;
 				Player				currentPlayer = m_Level.GetPlayer(localGamer.Id);
 
-				KeyboardState		keyboardState = input.CurrentKeyboardStates[nCurrentPlayerIndex];
 				GamePadState		gamePadState = input.CurrentGamePadStates[nCurrentPlayerIndex];
 
 				Vector2 v2fMovementDir = Vector2.Zero;
@@ -921,8 +917,6 @@ namespace TalbeNor
 					// Move thumb stick to move analog
 					// Read the input from the calculated thumbstick position
 					Vector2 v2fThumbLeft = gamePadState.ThumbSticks.Left;
-					
-					Vector2 v2fAimDelta = gamePadState.ThumbSticks.Right;
 
 					v2fMovementDir.X += v2fThumbLeft.X;
 					// Stick Y is positive upward while the world movement axis points the other

@@ -122,7 +122,7 @@ namespace Microsoft.Xna.Framework.Input
 
         public GamePadThumbSticks ThumbSticks
         {
-            get { return new GamePadThumbSticks(leftStick, Vector2.Zero); }
+            get { return new GamePadThumbSticks(leftStick); }
         }
 
         public bool IsButtonDown(Buttons button)
@@ -156,15 +156,12 @@ namespace Microsoft.Xna.Framework.Input
     public struct GamePadThumbSticks
     {
         readonly Vector2 left;
-        readonly Vector2 right;
 
-        internal GamePadThumbSticks(Vector2 left, Vector2 right)
+        internal GamePadThumbSticks(Vector2 left)
         {
             this.left = left;
-            this.right = right;
         }
 
         public Vector2 Left { get { return left; } }
-        public Vector2 Right { get { return right; } }
     }
 }
