@@ -73,7 +73,7 @@ namespace TalbeNor
             }
             else
             {
-                SignedInGamer GameSigner = (Gamer.SignedInGamers[m_NewPlayerIndex]);
+                SignedInGamer signedInGamer = Gamer.SignedInGamers[m_NewPlayerIndex];
 
 
                 // Nothing is done while the Guide is open, so this phase also waits for the
@@ -82,7 +82,7 @@ namespace TalbeNor
                 {
                     // Sign-in is offered only once. After that the player is accepted whether or
                     // not a profile was signed in.
-                    if (null == GameSigner && !m_bSignInShowed)
+                    if (null == signedInGamer && !m_bSignInShowed)
                     {
                         m_bSignInShowed = true;
 

@@ -278,9 +278,9 @@ namespace TalbeNor
 
         public virtual bool Init(World world, AvatarDescription avatarDescription)
         {
-            bool bSucess = base.Init(world, "Jugador");
+            bool bSuccess = base.Init(world, "Jugador");
 
-            if (bSucess)
+            if (bSuccess)
             {
                 SetAvatarDescription(avatarDescription);
 
@@ -361,7 +361,7 @@ namespace TalbeNor
                 m_Random = new Random();
             }
 
-            return bSucess;
+            return bSuccess;
         }
 
 

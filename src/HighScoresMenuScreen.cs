@@ -76,7 +76,7 @@ namespace TalbeNor
            
             Color displayColor = new Color(Color.Black, TransitionAlpha);
 
-            string nString;
+            string sText;
             Vector2 pagePos = new Vector2(visibleArea.Center.X - 280, visibleArea.Top + 220);
             Rectangle tableBounds = new Rectangle((int)pagePos.X - 20, (int)pagePos.Y - 20, 600, 320);
             spriteBatch.Draw(m_Table, tableBounds, new Color(Color.White, TransitionAlpha));
@@ -117,7 +117,7 @@ namespace TalbeNor
             for (int t = iBase; t < iTop; t++)
             {
                 // Color and position
-                nString = aScores[t].Gamer;
+                sText = aScores[t].Gamer;
                 displayColor = new Color(Color.White, TransitionAlpha);
                 // Colorize Gold
                 bool bFound = false;
@@ -125,7 +125,7 @@ namespace TalbeNor
                 // sessions.
                 for (int i = 0; !bFound && i < Gamer.SignedInGamers.Count; i++)
                 {
-                    if (Gamer.SignedInGamers[i].Gamertag == nString)
+                    if (Gamer.SignedInGamers[i].Gamertag == sText)
                     {
                         bFound = true;
                         if (Gamer.SignedInGamers[i].Privileges.AllowOnlineSessions)
@@ -139,54 +139,54 @@ namespace TalbeNor
                     }
                 }
                 // Draw
-                nString = (t + 1).ToString();
+                sText = (t + 1).ToString();
                 // Rank numbers are right-aligned to x = 20 by subtracting their measured width.
                 // The shadow is drawn first, one pixel offset, so the text sits on top of it.
-                spriteBatch.DrawString(spriteFont, nString, pagePos + Vector2.UnitX * (20 - spriteFont.MeasureString(nString).X) + Vector2.One, shadowColor);
-                spriteBatch.DrawString(spriteFont, nString, pagePos + Vector2.UnitX * (20 - spriteFont.MeasureString(nString).X), displayColor);
+                spriteBatch.DrawString(spriteFont, sText, pagePos + Vector2.UnitX * (20 - spriteFont.MeasureString(sText).X) + Vector2.One, shadowColor);
+                spriteBatch.DrawString(spriteFont, sText, pagePos + Vector2.UnitX * (20 - spriteFont.MeasureString(sText).X), displayColor);
                                 
-                nString = aScores[t].Gamer;
-                spriteBatch.DrawString(spriteFont, nString, pagePos + Vector2.UnitX * 40 + Vector2.One, shadowColor);
-                spriteBatch.DrawString(spriteFont, nString, pagePos + Vector2.UnitX * 40, displayColor);
+                sText = aScores[t].Gamer;
+                spriteBatch.DrawString(spriteFont, sText, pagePos + Vector2.UnitX * 40 + Vector2.One, shadowColor);
+                spriteBatch.DrawString(spriteFont, sText, pagePos + Vector2.UnitX * 40, displayColor);
 
-                nString = aScores[t].Score.ToString();
-                spriteBatch.DrawString(spriteFont, nString, pagePos + Vector2.UnitX * (430.0f - spriteFont.MeasureString(nString).X)+ Vector2.One, shadowColor);
-                spriteBatch.DrawString(spriteFont, nString, pagePos + Vector2.UnitX * (430.0f - spriteFont.MeasureString(nString).X), displayColor);
+                sText = aScores[t].Score.ToString();
+                spriteBatch.DrawString(spriteFont, sText, pagePos + Vector2.UnitX * (430.0f - spriteFont.MeasureString(sText).X)+ Vector2.One, shadowColor);
+                spriteBatch.DrawString(spriteFont, sText, pagePos + Vector2.UnitX * (430.0f - spriteFont.MeasureString(sText).X), displayColor);
 
-                nString = aScores[t].Wins.ToString();
-                spriteBatch.DrawString(spriteFont, nString, pagePos + Vector2.UnitX * (520f - spriteFont.MeasureString(nString).X) + Vector2.One, shadowColor);
-                spriteBatch.DrawString(spriteFont, nString, pagePos + Vector2.UnitX * (520f - spriteFont.MeasureString(nString).X), displayColor);
+                sText = aScores[t].Wins.ToString();
+                spriteBatch.DrawString(spriteFont, sText, pagePos + Vector2.UnitX * (520f - spriteFont.MeasureString(sText).X) + Vector2.One, shadowColor);
+                spriteBatch.DrawString(spriteFont, sText, pagePos + Vector2.UnitX * (520f - spriteFont.MeasureString(sText).X), displayColor);
 
                 pagePos += Vector2.UnitY * 20.0f;
             }
             if (m_iNumScores > 0)
             {
                 pagePos = new Vector2(visibleArea.Center.X - 280, visibleArea.Top + 480);
-                nString = "";
+                sText = "";
                 // The arrows appear only when a page exists in that direction.
                 if (m_iCurrentPage > 0)
-                    nString += "< ";
+                    sText += "< ";
                 if (m_iCurrentPage < m_iNumPages - 1)
-                    nString += "> ";
-                nString += (m_iCurrentPage + 1).ToString() + "/" + m_iNumPages.ToString();
+                    sText += "> ";
+                sText += (m_iCurrentPage + 1).ToString() + "/" + m_iNumPages.ToString();
                 displayColor = new Color(Color.Black, TransitionAlpha);
                 shadowColor = new Color(Color.White, TransitionAlpha);
-                spriteBatch.DrawString(spriteFont, nString, pagePos + Vector2.UnitX * (540 - spriteFont.MeasureString(nString).X)+ Vector2.One, shadowColor);
-                spriteBatch.DrawString(spriteFont, nString, pagePos + Vector2.UnitX * (540 - spriteFont.MeasureString(nString).X), displayColor);
+                spriteBatch.DrawString(spriteFont, sText, pagePos + Vector2.UnitX * (540 - spriteFont.MeasureString(sText).X)+ Vector2.One, shadowColor);
+                spriteBatch.DrawString(spriteFont, sText, pagePos + Vector2.UnitX * (540 - spriteFont.MeasureString(sText).X), displayColor);
             }
             else
             {
                 // No scores sent yet
 
-                nString = "Play Online to compete for the best High Score!";
-                spriteBatch.DrawString(spriteFont, nString, new Vector2(visibleArea.Center.X - spriteFont.MeasureString(nString).X / 2, visibleArea.Center.Y) + Vector2.One, new Color(Color.Black, TransitionAlpha));
-                spriteBatch.DrawString(spriteFont, nString, new Vector2(visibleArea.Center.X - spriteFont.MeasureString(nString).X / 2, visibleArea.Center.Y), new Color(Color.Gold, TransitionAlpha));
-                nString = "Join the fresh and smart player community and...";
-                spriteBatch.DrawString(spriteFont, nString, new Vector2(visibleArea.Center.X - spriteFont.MeasureString(nString).X / 2, visibleArea.Center.Y + 40) + Vector2.One, new Color(Color.Black, TransitionAlpha));
-                spriteBatch.DrawString(spriteFont, nString, new Vector2(visibleArea.Center.X - spriteFont.MeasureString(nString).X / 2, visibleArea.Center.Y + 40), new Color(Color.Gold, TransitionAlpha));
-                nString = "Capture the Spice!";
-                spriteBatch.DrawString(spriteFont, nString, new Vector2(visibleArea.Center.X - spriteFont.MeasureString(nString).X / 2, visibleArea.Center.Y + 80) + Vector2.One, new Color(Color.Black, TransitionAlpha));
-                spriteBatch.DrawString(spriteFont, nString, new Vector2(visibleArea.Center.X - spriteFont.MeasureString(nString).X / 2, visibleArea.Center.Y + 80), new Color(Color.Gold, TransitionAlpha));
+                sText = "Play Online to compete for the best High Score!";
+                spriteBatch.DrawString(spriteFont, sText, new Vector2(visibleArea.Center.X - spriteFont.MeasureString(sText).X / 2, visibleArea.Center.Y) + Vector2.One, new Color(Color.Black, TransitionAlpha));
+                spriteBatch.DrawString(spriteFont, sText, new Vector2(visibleArea.Center.X - spriteFont.MeasureString(sText).X / 2, visibleArea.Center.Y), new Color(Color.Gold, TransitionAlpha));
+                sText = "Join the fresh and smart player community and...";
+                spriteBatch.DrawString(spriteFont, sText, new Vector2(visibleArea.Center.X - spriteFont.MeasureString(sText).X / 2, visibleArea.Center.Y + 40) + Vector2.One, new Color(Color.Black, TransitionAlpha));
+                spriteBatch.DrawString(spriteFont, sText, new Vector2(visibleArea.Center.X - spriteFont.MeasureString(sText).X / 2, visibleArea.Center.Y + 40), new Color(Color.Gold, TransitionAlpha));
+                sText = "Capture the Spice!";
+                spriteBatch.DrawString(spriteFont, sText, new Vector2(visibleArea.Center.X - spriteFont.MeasureString(sText).X / 2, visibleArea.Center.Y + 80) + Vector2.One, new Color(Color.Black, TransitionAlpha));
+                spriteBatch.DrawString(spriteFont, sText, new Vector2(visibleArea.Center.X - spriteFont.MeasureString(sText).X / 2, visibleArea.Center.Y + 80), new Color(Color.Gold, TransitionAlpha));
             }
 
             spriteBatch.End();

@@ -226,7 +226,7 @@ namespace TalbeNor
             int iZ = (int)((fZ + m_iSize / 2) * m_fScale);
             // The red channel holds the height, scaled so 0..255 maps to 0..95.6 world units; a
             // red value of 128 gives 48.
-            float fHeight = ((float)m_aHeightMap[iZ * m_iSize + iX].R) * 96.0f / 256.0f;
+            float fHeight = m_aHeightMap[iZ * m_iSize + iX].R * 96.0f / 256.0f;
             return fHeight;
         }
 

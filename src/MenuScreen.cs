@@ -155,7 +155,7 @@ namespace TalbeNor
 
             // The entry column starts 150 px left of centre and 70 px below the title line. On a
             // 1280x720 viewport that is (490, 310) before the offset.
-            Vector2 fMenuOrigin = m_v2fPositionOffset + new Vector2(viewport.Width / 2 - 150, viewport.Height / 3 + 70);
+            Vector2 v2fMenuOrigin = m_v2fPositionOffset + new Vector2(viewport.Width / 2 - 150, viewport.Height / 3 + 70);
 
 			// set transitionOffset to the normalized offset vector for the menu's current state: entering/leaving
             float transitionOffset = (float)Math.Pow(TransitionPosition, 2);
@@ -166,13 +166,13 @@ namespace TalbeNor
 			{
                 // Squared transition position eases the slide. At 0.5 the offset is 0.25, so while
                 // entering the entries sit 64 px left of their resting place.
-                fMenuOrigin.X -= (transitionOffset * 256);
+                v2fMenuOrigin.X -= (transitionOffset * 256);
 			}
 			else //transition off menu is off to the right
 			{
                 // Leaving slides twice as far and the other way, up to 512 px to the right at full
                 // offset.
-                fMenuOrigin.X += (transitionOffset * 512);
+                v2fMenuOrigin.X += (transitionOffset * 512);
 			}
 
             spriteBatch.Begin();
@@ -186,10 +186,10 @@ namespace TalbeNor
 
 				// Each position is the vertical middle of an entry's line. The next entry moves
 				// down by GetHeight, which must use the same font that Draw uses.
-				menuEntry.Draw(this, fMenuOrigin, isSelected, gameTime);
+				menuEntry.Draw(this, v2fMenuOrigin, isSelected, gameTime);
                 
 				// Move to the next menu entry position.
-                fMenuOrigin.Y += (float)menuEntry.GetHeight(this);
+                v2fMenuOrigin.Y += menuEntry.GetHeight(this);
 			}
 			
             // Draw the title
@@ -240,7 +240,7 @@ namespace TalbeNor
             // power curve to make things look more interesting (this makes
             // the movement slow down as it nears the end).
 
-            Vector2 v2fButtonStartPositon = new Vector2(viewport.TitleSafeArea.Bottom - 100);
+            Vector2 v2fButtonStartPosition = new Vector2(viewport.TitleSafeArea.Bottom - 100);
 
             double totalSeconds = gameTime.TotalGameTime.TotalSeconds;
             // Sine plus one stays in 0..2, so the hint glyphs pulse between scale 0.5 and 0.6,
@@ -265,7 +265,7 @@ namespace TalbeNor
             // The back hint sits 100 px inside the safe-area left edge and sinks by up to 100 px
             // with the transition. Only the Y of the start position is used, 100 px above the safe
             // bottom.
-            Vector2 v2fButtonPosition = new Vector2(viewport.TitleSafeArea.Left + 100, v2fButtonStartPositon.Y + fTransitionOffset * 100);
+            Vector2 v2fButtonPosition = new Vector2(viewport.TitleSafeArea.Left + 100, v2fButtonStartPosition.Y + fTransitionOffset * 100);
             Vector2 buttonOrigin;
             if (m_bBackButtonEnabled)
             {
@@ -300,7 +300,7 @@ namespace TalbeNor
             {
                 // draw A button
                 v2fButtonPosition.X = (viewport.TitleSafeArea.Right - 100);
-                v2fButtonPosition.Y = (v2fButtonStartPositon.Y + fTransitionOffset * 100);
+                v2fButtonPosition.Y = (v2fButtonStartPosition.Y + fTransitionOffset * 100);
 
                 
                 buttonOrigin = font.MeasureString("'") / 2;

@@ -385,7 +385,7 @@ namespace TalbeNor
                         // Only the host picks walk for small deltas under 0.5 per axis. Clients
                         // always run while moving, because their delta is a position correction,
                         // not stick input.
-                        if(Math.Abs(v2fDelta.X) < 0.5f && Math.Abs(v2fDelta.Y) < 0.5f && bIsHost != false)
+                        if(Math.Abs(v2fDelta.X) < 0.5f && Math.Abs(v2fDelta.Y) < 0.5f && bIsHost)
                         {
                             if(HasFlag())
                             {

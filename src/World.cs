@@ -667,12 +667,12 @@ namespace TalbeNor
             // move the scene into position
             foreach (SceneObject dso in m_aDynamicSceneObjects)
             {
-                ObjectVisibility visiblity;
+                ObjectVisibility visibility;
                 // Hidden objects are still submitted, with visibility None, rather than skipped.
                 if (dso.IsVisible())
-                    visiblity = ObjectVisibility.RenderedAndCastShadows;
+                    visibility = ObjectVisibility.RenderedAndCastShadows;
                 else
-                    visiblity = ObjectVisibility.None;
+                    visibility = ObjectVisibility.None;
 
                 // Angles are in degrees. XNA uses row vectors, so the model is turned about Z,
                 // then X, then Y, then moved. A Y of 90 becomes a quarter turn of about 1.571
@@ -681,7 +681,7 @@ namespace TalbeNor
                       Matrix.CreateRotationX(MathHelper.ToRadians(dso.m_v3fRotation.X)) *
                       Matrix.CreateRotationY(MathHelper.ToRadians(dso.m_v3fRotation.Y)) *
                       Matrix.CreateTranslation(dso.m_v3fPosition);
-                renderManager.SubmitRenderableObject(dso.GetModel(), mat, visiblity, ObjectLifeSpan.CurrentFrame);
+                renderManager.SubmitRenderableObject(dso.GetModel(), mat, visibility, ObjectLifeSpan.CurrentFrame);
             }
 
             // if stereo is on then draw the scene twice
