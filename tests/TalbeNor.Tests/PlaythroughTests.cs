@@ -9,9 +9,9 @@ using Xunit;
 namespace TalbeNor.Tests
 {
     /// <summary>
-    /// One test a job, each played through the real game with keys, as a player plays it.
+    /// Each test plays one part of the game through the real game with keys, as a player does.
     /// </summary>
-    public class JobTests
+    public class PlaythroughTests
     {
         const string HighscoreFile = "CaptureTheSpice.highscores.xml";
 
