@@ -249,29 +249,21 @@ namespace TalbeNor
                 if (Vector3.Distance(m_v3fPosition, v3fCurrentPos) < 0.1f ||
                     Vector3.Distance(m_v3fPosition, m_LastWayPoint.m_v3fPosition) >= Vector3.Distance(v3fCurrentPos, m_LastWayPoint.m_v3fPosition))
                 {
+                    // Snap onto the waypoint, which a long step may have passed.
+                    m_v3fPosition = v3fCurrentPos;
+                    m_v3fTarget = v3fCurrentTarget;
+
+                    // Update the control point.
+                    m_LastWayPoint.m_v3fPosition = m_v3fPosition;
+                    m_LastWayPoint.m_v3fTarget = m_v3fTarget;
+
                     // Check if we're full circle.
                     if (m_aWayPoints.Count == 1)
                     {
-                        // Snap onto the destination.
-                        m_v3fPosition = v3fCurrentPos;
-                        m_v3fTarget = v3fCurrentTarget;
-
-                        // Update the control point.
-                        m_LastWayPoint.m_v3fPosition = m_v3fPosition;
-                        m_LastWayPoint.m_v3fTarget = m_v3fTarget;
-
                         m_bIsMoving = false;
                     }
                     else
                     {
-                        // Snap onto the waypoint, which a long step may have passed.
-                        m_v3fPosition = v3fCurrentPos;
-                        m_v3fTarget = v3fCurrentTarget;
-
-                        // While we're on our way, update the waypoint pointers.
-                        m_LastWayPoint.m_v3fPosition = m_v3fPosition;
-                        m_LastWayPoint.m_v3fTarget = m_v3fTarget;
-
                         // See if we're at the end of the list.
                         if (m_iCurrentWaypoint == (m_aWayPoints.Count - 1))
                         {

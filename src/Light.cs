@@ -104,16 +104,15 @@ namespace TalbeNor
                 // whole way from the origin counts as arriving too.
                 if(fDistanceToTarget < 0.1f || Vector3.Distance(m_v3fPosition, m_v3fOrigin) >= Vector3.Distance(v3fTarget, m_v3fOrigin))
                 {
+                    m_v3fPosition = v3fTarget;
+                    m_v3fOrigin = m_v3fPosition;
+
                     if(m_aPath.Count == 1)
                     {
-                        m_v3fPosition = v3fTarget;
-                        m_v3fOrigin = m_v3fPosition;
                         m_bIsMoving = false;
                     }
                     else
                     {
-                        m_v3fPosition = v3fTarget;
-                        m_v3fOrigin = m_v3fPosition;
                         m_iCurrentWaypoint = (m_aPath.Count + m_iCurrentWaypoint + 1) % m_aPath.Count;
                     }
                 }

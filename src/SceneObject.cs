@@ -141,18 +141,17 @@ namespace TalbeNor
                 // within 0.1, so having gone the whole way from the origin counts as arriving too.
                 if(fDistanceToTarget < 0.1f || Vector3.Distance(m_v3fPosition, m_v3fOrigin) >= Vector3.Distance(v3fTarget, m_v3fOrigin))
                 {
-                    // A single-point path is a one-shot move that ends by snapping exactly onto
-                    // the point.
+                    // Every arrival snaps exactly onto the point, and a single-point path is a
+                    // one-shot move that ends there.
+                    m_v3fPosition = v3fTarget;
+                    m_v3fOrigin = m_v3fPosition;
+
                     if(m_aPath.Count == 1)
                     {
-                        m_v3fPosition = v3fTarget;
-                        m_v3fOrigin = m_v3fPosition;
                         m_bIsMoving = false;
                     }
                     else
                     {
-                        m_v3fPosition = v3fTarget;
-                        m_v3fOrigin = m_v3fPosition;
                         // Advances cyclically, so the last waypoint is followed by the first.
                         // Adding Count keeps the value non-negative.
                         m_iCurrentWaypoint = (m_aPath.Count + m_iCurrentWaypoint + 1) % m_aPath.Count;
